@@ -255,7 +255,7 @@ public class UIScript : MonoBehaviour
 
     public void Btn_MainMenu()
     {
-
+        Time.timeScale = 1;
         AdManager.Ads();
         LoadTheLevel(1);
     }

@@ -156,6 +156,15 @@ public class JobTests
     }
 
     [Fact]
+    public void MainMenuFromPauseRestoresTime()
+    {
+        Open(0);
+        Program.Run("Btn_Paused");
+        Program.Run("Btn_MainMenu");
+        Assert.Equal(1f, Time.timeScale);
+    }
+
+    [Fact]
     public void RetryReloadsLevelAtSavedLevel()
     {
         UIScript ui = Open(2);

@@ -42,7 +42,7 @@ public class UIScript : MonoBehaviour
     private int bankHighFives = 1;
     private int DefaultExtraHealth = 0;
     public float healthToAdd;
-    private bool checkoo = false;
+    private bool failedShown = false;
     private bool amTrue = false;
     private bool timestop = false;
     private PlayerWeapons PW;
@@ -167,10 +167,10 @@ public class UIScript : MonoBehaviour
             {
                 StartCoroutine(Time_Counter());
             }
-            else if (levelTime == 0 && checkoo == false)
+            else if (levelTime == 0 && failedShown == false)
             {
                 Dia_Failed();
-                checkoo = true;
+                failedShown = true;
             }
 
         }

@@ -39,7 +39,7 @@ public class UIScript : MonoBehaviour
     private float duration1 = 1f;
     private float duration2 = 2f;
     private float duration3 = 1f;
-    private int bankHighFives = 1;
+    private int startValue = 1;
     private int DefaultExtraHealth = 0;
     public float healthToAdd;
     private bool failedShown = false;
@@ -183,15 +183,15 @@ public class UIScript : MonoBehaviour
     {
         if (delay > 0)
             yield return new WaitForSeconds(delay);
-        var current = bankHighFives;
-        int currentNonZero = 1;
+        var current = startValue;
+        int step = 1;
         while (current < targetVal)
         {
-            currentNonZero = (int)(targetVal / (duration / Time.deltaTime));
-            if (currentNonZero == 0)
-                currentNonZero = 1;
+            step = (int)(targetVal / (duration / Time.deltaTime));
+            if (step == 0)
+                step = 1;
 
-            current += currentNonZero;
+            current += step;
 
             if (!source.isPlaying)
                 source.PlayOneShot(clip);

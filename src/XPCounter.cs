@@ -8,7 +8,7 @@ public class XPCounter : MonoBehaviour
 {
 
     public Text XPText;
-    private int bankHighFives = 1;
+    private int startValue = 1;
     private AudioSource source;
     public AudioClip clip;
 
@@ -44,15 +44,15 @@ public class XPCounter : MonoBehaviour
     {
         if (delay > 0)
             yield return new WaitForSeconds(delay);
-        var current = bankHighFives;
-        int currentNonZero = 1;
+        var current = startValue;
+        int step = 1;
         while (current < targetVal)
         {
-            currentNonZero = (int)(targetVal / (duration / Time.deltaTime));
-            if (currentNonZero == 0)
-                currentNonZero = 1;
+            step = (int)(targetVal / (duration / Time.deltaTime));
+            if (step == 0)
+                step = 1;
 
-            current += currentNonZero;
+            current += step;
 
             if (!source.isPlaying)
                 source.PlayOneShot(clip);

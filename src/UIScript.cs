@@ -154,11 +154,10 @@ public class UIScript : MonoBehaviour
 
         if(!timestop)
         {
-            string seconds, minutes, milliSeconds;
+            string seconds, minutes;
             minutes = Mathf.Floor(levelTime / 60).ToString("00");
             seconds = (levelTime % 60).ToString("00");
-            levelTimeText.text = "00:" + minutes.ToString() + ":" + seconds.ToString();
-            milliSeconds = ((int)levelTime).ToString();
+            levelTimeText.text = "00:" + minutes + ":" + seconds;
             
             yield return new WaitForSeconds(1f);
             levelTime = levelTime - 1;

@@ -36,8 +36,7 @@ public class XPCounter : MonoBehaviour
     }
     public void StartXPSXounter()
     {
-        int x = 125;
-        StartCoroutine(CountUpToTarget(XPText, x, 1));
+        StartCoroutine(CountUpToTarget(XPText, 125, 1));
 
     }
     IEnumerator CountUpToTarget(Text label, int targetVal, float duration, float delay = .1f, string prefix = "")

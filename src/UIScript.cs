@@ -45,7 +45,7 @@ public class UIScript : MonoBehaviour
     private bool failedShown = false;
     private bool amTrue = false;
     private bool timestop = false;
-    private PlayerWeapons PW;
+    private PlayerWeapons playerWeapons;
     private bool grendeCheck;
     private GameObject ShootingPlayer;
     public void hudsystemoff()
@@ -297,7 +297,7 @@ public class UIScript : MonoBehaviour
     {
         Time.timeScale = 1;
         Levels.gameObject.transform.GetChild(currentlevel).gameObject.SetActive(true);
-        PW = FindObjectOfType<PlayerWeapons>();
+        playerWeapons = FindObjectOfType<PlayerWeapons>();
         GameObject.Find("FPS Player").gameObject.transform.position = PlayerPostion.transform.GetChild(currentlevel).gameObject.transform.position;
         ShootingPlayer = GameObject.Find("FPS Player").gameObject;
         hudsystemon();
@@ -307,7 +307,7 @@ public class UIScript : MonoBehaviour
     }
     public void AddGrenadePick_AM()
     {
-        PW.weaponOrder[4].GetComponent<WeaponBehavior>().ammo = PW.weaponOrder[4].GetComponent<WeaponBehavior>().ammo + 1;
+        playerWeapons.weaponOrder[4].GetComponent<WeaponBehavior>().ammo = playerWeapons.weaponOrder[4].GetComponent<WeaponBehavior>().ammo + 1;
     }
     public void ApplyExtraHealthoPlayer()
     {

@@ -327,16 +327,16 @@ public class UIScript : MonoBehaviour
 
         LoadTheLevel(2);
     }
-    public void LoadTheLevel(int a)
+    public void LoadTheLevel(int sceneIndex)
     {
         loadingScreenBG.gameObject.SetActive(true);
         fillImage.gameObject.SetActive(true);
-        StartCoroutine(LoadLevelWithRealProgressBar(a));
+        StartCoroutine(LoadLevelWithRealProgressBar(sceneIndex));
     }
 
-    IEnumerator LoadLevelWithRealProgressBar(int a)
+    IEnumerator LoadLevelWithRealProgressBar(int sceneIndex)
     {
-        ao = SceneManager.LoadSceneAsync(a);
+        ao = SceneManager.LoadSceneAsync(sceneIndex);
         ao.allowSceneActivation = true;
         while (!ao.isDone)
         {
